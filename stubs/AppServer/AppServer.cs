@@ -11,7 +11,10 @@ using KNmMefnaBD.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    /// <summary>
+    /// Mono sends a FaultException's own text to the client only with exception details on.
+    /// </summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServer : IKNmMefnaWCF
     {
         static string accountUser;
