@@ -2,6 +2,7 @@ using System;
 using KNmMefnaBD.ServiceReference;
 using System.ServiceModel;
 using System.Runtime.InteropServices;
+using System.Diagnostics;
 using KactusDiscovery;
 
 namespace KNmMefnaBD
@@ -62,8 +63,9 @@ namespace KNmMefnaBD
             }
         }
         /// <summary>
-        /// On a communication failure or timeout this reconnects and retries once. A second failure
-        /// inside the catch is not caught again and reaches COM as it is.
+        /// On a communication failure this reconnects and retries once. A second failure inside the
+        /// catch is not caught again and reaches COM as it is. A call that outlasts the channel's
+        /// timeout is not sent again, as the server may have applied the delta already.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount,
                ref object OwnerData)
@@ -71,6 +73,7 @@ namespace KNmMefnaBD
             object pOBJ;
             object pOBJ2;
             object pOBJ3;
+            Stopwatch reloj = Stopwatch.StartNew();
             try
             {
                 pOBJ = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -88,8 +91,11 @@ namespace KNmMefnaBD
                 pOBJ2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (pOBJ2 == null) { return DBNull.Value; } else { return pOBJ2; }
             }
-            catch (TimeoutException)
+            catch (TimeoutException tex)
             {
+                // Mono reports a connection that the server closed as a timeout at once; only that
+                // one is retried like a communication failure.
+                if (reloj.Elapsed >= ((IClientChannel)com).OperationTimeout) throw new COMException(tex.GetType().FullName + Message);
                 InicializaServer();
                 pOBJ3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (pOBJ3 == null) { return DBNull.Value; } else { return pOBJ3; }
@@ -499,8 +505,9 @@ namespace KNmMefnaBD
         }
 
         /// <summary>
-        /// The only custom method that reconnects and retries once after a communication failure or
-        /// timeout. An error during the retry is not wrapped.
+        /// The only custom method that reconnects and retries once after a communication failure. An
+        /// error during the retry is not wrapped. A call that outlasts the channel's timeout is not
+        /// sent again, as the server may have run the statement already.
         /// </summary>
         [ComVisible(true)]
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
@@ -514,7 +521,7 @@ namespace KNmMefnaBD
             object[] arr_pDataIN3;
             object[] arr_pDataOUT3;
             int _resultado3;
-
+            Stopwatch reloj = Stopwatch.StartNew();
 
             try
             {
@@ -537,8 +544,11 @@ namespace KNmMefnaBD
                 pDataOUT = arr_pDataOUT2;
                 return _resultado2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException tex)
             {
+                // Mono reports a connection that the server closed as a timeout at once; only that
+                // one is retried like a communication failure.
+                if (reloj.Elapsed >= ((IClientChannel)com).OperationTimeout) throw new COMException(tex.GetType().FullName + "  " + Message);
                 InicializaServer();
                 arr_pDataIN3 = (object[])pDataIN;
                 _resultado3 = com.EjecutarSQL(arr_pDataIN3, out arr_pDataOUT3, out pStError);
@@ -610,13 +620,14 @@ namespace KNmMefnaBD
         }
 
         /// <summary>
-        /// Saves the connection values for InicializaServer and replaces the current channel
-        /// without closing the old one. Its session and any login on it are no longer used.
+        /// Saves the connection values for InicializaServer and replaces the current channel,
+        /// aborting the old one, so its session and any login on it end.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (this.com != null) ((IClientChannel)this.com).Abort();
             this.com = new ServiceWrapper<KNmMefnaBD.ServiceReference.IKNmMefnaWCF>(valueA, valueB).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -27,6 +27,12 @@ namespace AppServer
         /// </summary>
         string user;
 
+        /// <summary>
+        /// Milliseconds that the next logged-in call waits before it does its work, as a slow
+        /// server would; a test sets it.
+        /// </summary>
+        public static int NextCallDelay;
+
         static void Main(string[] args)
         {
             Open(int.Parse(args[0]), args[1], args[2]);
@@ -55,6 +61,7 @@ namespace AppServer
         {
             Console.WriteLine(operation + " " + (user ?? "(no login)"));
             if (user == null) throw new FaultException("No ha iniciado sesión: llame a ProgramLogin antes de " + operation);
+            Thread.Sleep(Interlocked.Exchange(ref NextCallDelay, 0));
         }
 
         static List<object> Rows(string provider)

@@ -1,8 +1,10 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KNmMefnaBD;
 using Xunit;
 
@@ -164,6 +166,33 @@ namespace KNmMefnaBD.Tests
             host.Abort();
             Assert.Equal(0, bridge.ProgramLogin(new object[] { User, Password }, out output, out error));
             Assert.NotEmpty(error);
+        }
+
+        /// <summary>
+        /// Makes the next call outlast the channel's timeout while the server still does it.
+        /// </summary>
+        void SlowNextCall()
+        {
+            object channel = typeof(KNmMefna).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bridge);
+            ((IContextChannel)channel).OperationTimeout = TimeSpan.FromSeconds(1);
+            AppServer.AppServer.NextCallDelay = 2000;
+        }
+
+        [Fact]
+        public void Timeout_DoesNotSendAWriteAgain()
+        {
+            int errors, recs;
+            object output, owner = null, parameters = DBNull.Value;
+            string error;
+            LogIn();
+            SlowNextCall();
+            Assert.Throws<COMException>(() => bridge.AS_ApplyUpdates("lenta", new object[] { "fila" }, 0, out errors, ref owner));
+            Thread.Sleep(2000);
+            LogIn();
+            Assert.Equal(new object[] { "fila" }, bridge.AS_GetRecords("lenta", -1, out recs, 0, "", ref parameters, ref owner));
+
+            SlowNextCall();
+            Assert.Throws<COMException>(() => bridge.EjecutarSQL(new object[] { "insert" }, out output, out error));
         }
 
         [Fact]
