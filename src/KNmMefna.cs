@@ -523,6 +523,7 @@ namespace KNmMefnaBD
             int _resultado3;
             Stopwatch reloj = Stopwatch.StartNew();
 
+
             try
             {
                 arr_pDataIN = (object[])pDataIN;
