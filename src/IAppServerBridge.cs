@@ -16,7 +16,7 @@ namespace KNmMefnaBD
         /// Must be called before any other member; it creates the server channel that all other
         /// calls use.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string serverAddress, string serviceName);
         /// <summary>
         /// Returns the server's result code. The bridge treats 1 as failure when it logs in again,
         /// and gives 0 on connection errors.

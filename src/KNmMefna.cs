@@ -37,8 +37,8 @@ namespace KNmMefnaBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_serverAddress;
+        string g_serviceName;
         #region GeneradoMIDAS
 
         public KNmMefna()
@@ -48,13 +48,13 @@ namespace KNmMefnaBD
 
         /// <summary>
         /// Rebuilds the channel from the saved connection values and replays the last login. It
-        /// needs a prior Set_Appserver and ProgramLogin; without them g_valueA, g_valueB and
-        /// g_data_in are null. A login result of 1 is raised as a COMException carrying the
-        /// server's error text.
+        /// needs a prior Set_Appserver and ProgramLogin; without them g_serverAddress,
+        /// g_serviceName and g_data_in are null. A login result of 1 is raised as a COMException
+        /// carrying the server's error text.
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_serverAddress, g_serviceName);
             // ProgramLogin returns 0 on a communication failure, so a login that cannot reach the
             // server passes here, and the retry that follows fails on its own.
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -624,12 +624,12 @@ namespace KNmMefnaBD
         /// Saves the connection values for InicializaServer and replaces the current channel,
         /// aborting the old one, so its session and any login on it end.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string serverAddress, string serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_serverAddress = serverAddress;
+            g_serviceName = serviceName;
             if (this.com != null) ((IClientChannel)this.com).Abort();
-            this.com = new ServiceWrapper<KNmMefnaBD.ServiceReference.IKNmMefnaWCF>(valueA, valueB).Channel;
+            this.com = new ServiceWrapper<KNmMefnaBD.ServiceReference.IKNmMefnaWCF>(serverAddress, serviceName).Channel;
         }
         private void OnChannelFaulted(object sender, EventArgs e)
         {

@@ -8,15 +8,15 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Makes the channel factory for contract T on net.tcp without security, at
-    /// net.tcp://{valueA}/{valueB}: valueA is the server's host:port, valueB the service's name.
+    /// net.tcp://{serverAddress}/{serviceName}: serverAddress is the server's host:port.
     /// </summary>
     public class ServiceWrapper<T>
     {
         ChannelFactory<T> factory;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string serverAddress, string serviceName)
         {
-            factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB));
+            factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + serverAddress + "/" + serviceName));
             KnownTypesBehavior.Apply(factory.Endpoint.Contract);
         }
 
