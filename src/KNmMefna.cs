@@ -71,8 +71,6 @@ namespace KNmMefnaBD
                ref object OwnerData)
         {
             object pOBJ;
-            object pOBJ2;
-            object pOBJ3;
             Stopwatch reloj = Stopwatch.StartNew();
             try
             {
@@ -88,8 +86,8 @@ namespace KNmMefnaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                pOBJ2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (pOBJ2 == null) { return DBNull.Value; } else { return pOBJ2; }
+                pOBJ = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (pOBJ == null) { return DBNull.Value; } else { return pOBJ; }
             }
             catch (TimeoutException tex)
             {
@@ -97,8 +95,8 @@ namespace KNmMefnaBD
                 // one is retried like a communication failure.
                 if (reloj.Elapsed >= ((IClientChannel)com).OperationTimeout) throw new COMException(tex.GetType().FullName + Message);
                 InicializaServer();
-                pOBJ3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (pOBJ3 == null) { return DBNull.Value; } else { return pOBJ3; }
+                pOBJ = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (pOBJ == null) { return DBNull.Value; } else { return pOBJ; }
             }
             catch (Exception ex)
             {
@@ -124,8 +122,6 @@ namespace KNmMefnaBD
                 params_local[0] = Params;
             }
             object pOBJ;
-            object pOBJ2;
-            object pOBJ3;
             try
             {
                 pOBJ = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_local, ref OwnerData);
@@ -141,16 +137,16 @@ namespace KNmMefnaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                pOBJ2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_local, ref OwnerData);
+                pOBJ = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_local, ref OwnerData);
                 Params = "";
-                return pOBJ2;
+                return pOBJ;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                pOBJ3 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_local, ref OwnerData);
+                pOBJ = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref params_local, ref OwnerData);
                 Params = "";
-                return pOBJ3;
+                return pOBJ;
             }
             catch (Exception ex)
             {
@@ -457,8 +453,7 @@ namespace KNmMefnaBD
             try
             {
                 object[] arr_pDataIN = (object[])pDataIN;
-                int pDataOUT = com.GenerarRMT(arr_pDataIN);
-                return pDataOUT;
+                return com.GenerarRMT(arr_pDataIN);
             }
             catch (FaultException ex)
             {
@@ -515,12 +510,6 @@ namespace KNmMefnaBD
             object[] arr_pDataIN;
             object[] arr_pDataOUT;
             int _resultado;
-            object[] arr_pDataIN2;
-            object[] arr_pDataOUT2;
-            int _resultado2;
-            object[] arr_pDataIN3;
-            object[] arr_pDataOUT3;
-            int _resultado3;
             Stopwatch reloj = Stopwatch.StartNew();
 
 
@@ -540,10 +529,10 @@ namespace KNmMefnaBD
                 InicializaServer();
                 // pDataIN is cast again after InicializaServer, but it holds the same value as in
                 // the first attempt.
-                arr_pDataIN2 = (object[])pDataIN;
-                _resultado2 = com.EjecutarSQL(arr_pDataIN2, out arr_pDataOUT2, out pStError);
-                pDataOUT = arr_pDataOUT2;
-                return _resultado2;
+                arr_pDataIN = (object[])pDataIN;
+                _resultado = com.EjecutarSQL(arr_pDataIN, out arr_pDataOUT, out pStError);
+                pDataOUT = arr_pDataOUT;
+                return _resultado;
             }
             catch (TimeoutException tex)
             {
@@ -551,10 +540,10 @@ namespace KNmMefnaBD
                 // one is retried like a communication failure.
                 if (reloj.Elapsed >= ((IClientChannel)com).OperationTimeout) throw new COMException(tex.GetType().FullName + "  " + Message);
                 InicializaServer();
-                arr_pDataIN3 = (object[])pDataIN;
-                _resultado3 = com.EjecutarSQL(arr_pDataIN3, out arr_pDataOUT3, out pStError);
-                pDataOUT = arr_pDataOUT3;
-                return _resultado3;
+                arr_pDataIN = (object[])pDataIN;
+                _resultado = com.EjecutarSQL(arr_pDataIN, out arr_pDataOUT, out pStError);
+                pDataOUT = arr_pDataOUT;
+                return _resultado;
             }
             catch (Exception ex)
             {
